@@ -76,6 +76,8 @@ namespace K2S.Controls
 
 		public void ColoringWords(List<String> words, Color color)
 		{
+			// Mono drops colours set before the text box has its window, so the window is made first.
+			IntPtr handle = this.textBox.Handle;
 			foreach (String word in words) {
 				ColoringWord(word,color);
 			}

@@ -5,11 +5,13 @@ using System.Windows.Forms;
 using System.Text.RegularExpressions;
 using System.Threading;
 using K2S.Forms;
+using K2S.Utility;
+using Diesis = K2S.Controls.Diesis;
 using Twin.Forms;
 
 namespace K2S
 {
-	public class EyePopper : System.Windows.Forms.Form
+	public class TenPoint : System.Windows.Forms.Form
 	{
 		private string strTitleEyePopper;
 		private Keystone keystone;
@@ -34,16 +36,14 @@ namespace K2S
 		private System.Windows.Forms.ToolStripSplitButton buttonSaveTemplateFiles;
 		private System.Windows.Forms.ToolStripSplitButton buttonCopyToClipboard;
 
-		public EyePopper(string[] args)
+		private EyePopper eyePopper;
+
+		public TenPoint(string[] args)
 		{
 			InitializeComponent();
 
 			System.Diagnostics.FileVersionInfo versionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
 			this.args = args;
-
-			CreateTwinkle(false);
-			strTitleTwinkleBride = "K2S.TwinkleBride Ver. " + versionInfo.ProductVersion + " based on " + twinkle.Text;
-			twinkle.Text = strTitleTwinkleBride;
 
             strTitleEyePopper = "K2S.EyePopper Ver. " + versionInfo.ProductVersion;
             this.Closing += new System.ComponentModel.CancelEventHandler(this.EyePopperClosing);
@@ -65,24 +65,21 @@ namespace K2S
 			param.strResDelimiter = "　";
 			// nMaxTemplateDepth is handed to Keystone unchanged; its meaning is defined there.
 			param.nMaxTemplateDepth = 30;
+			param.args = args;
 			keystone = new Keystone(param);
-			keystone.DelegateThreadUpdated = new Keystone.OnThreadUpdated(this.OnThreadUpdated);
-			System.Threading.TimerCallback timerDelegate = new System.Threading.TimerCallback(this.ThreadUpdateTimer);
-			// A due time of 0 polls once at once, then every 15000 ms (15 s). The callback runs on
-			// a thread-pool thread, not the UI thread.
-			timerThreadUpdate = new System.Threading.Timer(timerDelegate, null, 0, 15000);
 			bBaroon = false;
+			eyePopper = new EyePopper(keystone, this);
 		}
 
 		/// <summary>
 		/// Builds the 16 categories. Entries 0–8 share one name and differ only by tags.
-		/// ClickMakeTemplate reads strTags[j] for every j below listWords.Count, so a tagged entry
+		/// MakeTemplate reads strTags[j] for every j below listWords.Count, so a tagged entry
 		/// needs at least as many tags as word lists. The summary tab reads listWords[0..2] of
 		/// entry 11, which matches its three tags.
 		/// </summary>
-		private Keystone.TenPoint[] MakeTemplateParam()
+		private Keystone.Octagonal[] MakeTemplateParam()
 		{
-			Keystone.TenPoint[] tagAlreadyAnswered = new Keystone.TenPoint[16];
+			Keystone.Octagonal[] tagAlreadyAnswered = new Keystone.Octagonal[16];
 			tagAlreadyAnswered[0].strName = "実在馬";
 			tagAlreadyAnswered[0].strTags = new string[1];
 			tagAlreadyAnswered[0].strTags[0] = "あ";
@@ -166,13 +163,11 @@ namespace K2S
         }
 
 		/// <summary>
-		/// Closing only hides both windows. The process ends through menuClose or when the browser
-		/// form is closed.
+		/// Closing only hides this window. The process ends through the tray menu's Close.
 		/// </summary>
 		private void EyePopperClosing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
 			e.Cancel = true;
-			twinkle.Visible = false;
 			Visible = false;
 		}
 
@@ -186,37 +181,31 @@ namespace K2S
 			}
 		}
 
-		private void AddTab(System.Windows.Forms.RichTextBox text, string name)
+		private void AddTab(Diesis page)
 		{
-			System.Windows.Forms.TabPage tabPage = new System.Windows.Forms.TabPage();
-			tabPage.Controls.Add(text);
-			tabPage.Text = name;
-			text.Enabled = true;
-			text.BorderStyle = System.Windows.Forms.BorderStyle.None;
-			text.Dock = System.Windows.Forms.DockStyle.Fill;
-			tabControl.Controls.Add(tabPage);			
+			tabControl.Controls.Add(page);
 		}
 
-		private void ClickMakeTemplate(object sender, System.EventArgs e)
+		public void MakeTemplate(bool bColoring)
 		{
 			this.Show();
 			tabControl.Controls.Clear();
-			System.Windows.Forms.RichTextBox tbox;
-            Keystone.TenPoint[] allTenPoints = keystone.MakeNextThreadTemplate();
-            tbox = new System.Windows.Forms.RichTextBox();
+			Diesis page;
+            Keystone.Octagonal[] allTenPoints = keystone.MakeNextThreadTemplate();
+            page = new Diesis("発走委員", "", false);
 			// The three fixed tabs come first, so the saved file names 00–02 always hold these
 			// three.
-			tbox.Text = keystone.FindTemplateFromTop("発走委員");
-			AddTab(tbox, "発走委員");
-			tbox = new System.Windows.Forms.RichTextBox();
-			tbox.Text = keystone.FindTemplateFromTop("重大注意事項");
-			AddTab(tbox, "重大注意事項");
-			tbox = new System.Windows.Forms.RichTextBox();
-			tbox.Text = keystone.FindTemplateFromTop("裁決委員");
-			AddTab(tbox, "裁決委員");
-			foreach (Keystone.TenPoint point in allTenPoints)
+			page.Contents = keystone.FindTemplateFromTop("発走委員");
+			AddTab(page);
+			page = new Diesis("重大注意事項", "", false);
+			page.Contents = keystone.FindTemplateFromTop("重大注意事項");
+			AddTab(page);
+			page = new Diesis("裁決委員", "", false);
+			page.Contents = keystone.FindTemplateFromTop("裁決委員");
+			AddTab(page);
+			foreach (Keystone.Octagonal point in allTenPoints)
 			{
-				tbox = new System.Windows.Forms.RichTextBox();
+				page = new Diesis(point.strName, (point.strName == "実在馬") ? point.strTags[0] : "", point.listNew.Count > 0);
 				for (int j = 0; j < point.listWords.Count; j++)
 				{
 					// Each word list starts again at the 40-character limit. Only the "ABC" tag
@@ -224,11 +213,11 @@ namespace K2S
 					int textWidthLimit = 40;
 					if (point.strTags != null)
 					{
-						if (tbox.Text.Length > 0)
+						if (page.Contents.Length > 0)
 						{
-							tbox.Text += "\n\n";
+							page.Contents += "\n\n";
 						}
-						tbox.Text = tbox.Text + param.parenthesisLeft + point.strTags[j] + param.parenthesisRight + "\n";
+						page.Contents = page.Contents + param.parenthesisLeft + point.strTags[j] + param.parenthesisRight + "\n";
 						if (point.strTags[j] == "ABC")
 						{
 							textWidthLimit = 70;
@@ -276,16 +265,16 @@ namespace K2S
 									}
 									if (lastWordDiff > limit)
 									{
-										tbox.Text = tbox.Text + "\n";
+										page.Contents = page.Contents + "\n";
 									}
 								}
 							}
-							tbox.Text = tbox.Text + word.Replace("（", "(").Replace("）", ")") + param.strTemplateDelimiter;
+							page.Contents = page.Contents + word.Replace("（", "(").Replace("）", ")") + param.strTemplateDelimiter;
 							// The check runs after appending, so a line may end up to one word
 							// past the limit before it wraps.
-							if (tbox.Lines[tbox.Lines.Length - 1].Length > textWidthLimit)
+							if (page.Lines[page.Lines.Length - 1].Length > textWidthLimit)
 							{
-								tbox.Text = tbox.Text + "\n";
+								page.Contents = page.Contents + "\n";
 								lastWordBreak = true;
 							}
 							else
@@ -297,48 +286,52 @@ namespace K2S
 					}
 					// Removes the trailing delimiter and newline left by the last word, so each
 					// list ends on a word.
-					tbox.Text = tbox.Text.Trim().TrimEnd(param.strTemplateDelimiter.ToCharArray());
+					page.Contents = page.Contents.Trim().TrimEnd(param.strTemplateDelimiter.ToCharArray());
 				}
-				AddTab(tbox, point.strName);
+				AddTab(page);
+				if (bColoring)
+				{
+					page.ColoringWords(point.listNew, Color.Red);
+				}
 			}
-			tbox = new System.Windows.Forms.RichTextBox();
+			page = new Diesis("集計", "", false);
 			{
 				// The total adds up every list counted in the summary. Entry 11's three lists are
 				// added together.
 				int nHitetic = 0;
-				foreach (Keystone.TenPoint point in allTenPoints)
+				foreach (Keystone.Octagonal point in allTenPoints)
 				{
-					tbox.Text += point.strName;
+					page.Contents += point.strName;
 					if (point.strName == "実在馬") {
 						for (int j = 0; j < point.strTags.Length; j++)
 						{
 							// The counts are padded with a full-width space so the tag counts stay
 							// on one line.
-							tbox.Text = tbox.Text + "【" + point.strTags[j] + "】：" + string.Format("{0}頭　", (int) point.listWords[j].Count);
+							page.Contents = page.Contents + "【" + point.strTags[j] + "】：" + string.Format("{0}頭　", (int) point.listWords[j].Count);
 							nHitetic += point.listWords[j].Count;
 						}
 					} else if (point.strName == "その他馬") {
-						tbox.Text += string.Format("：{0}頭", (object) point.listWords[0].Count);
+						page.Contents += string.Format("：{0}頭", (object) point.listWords[0].Count);
 						nHitetic += point.listWords[0].Count;
 					} else if (point.strName == "騎手・調教師") {
-						tbox.Text += string.Format("：{0}人", (object) point.listWords[0].Count);
+						page.Contents += string.Format("：{0}人", (object) point.listWords[0].Count);
 						nHitetic += point.listWords[0].Count;
 					} else if (point.strName == "その他人物") {
 						int nHitHito = point.listWords[0].Count + point.listWords[1].Count + point.listWords[2].Count;
-						tbox.Text += string.Format("：{0}人", (int) nHitHito);
+						page.Contents += string.Format("：{0}人", (int) nHitHito);
 						nHitetic += nHitHito;
 					} else {
-						tbox.Text += string.Format("：{0}", (object) point.listWords[0].Count);
+						page.Contents += string.Format("：{0}", (object) point.listWords[0].Count);
 						nHitetic += point.listWords[0].Count;
 					}
-					tbox.Text += "\n";
+					page.Contents += "\n";
 				}
-				tbox.Text += string.Format("\n合計がいしゅつ数：{0}", (int) nHitetic);
-				AddTab(tbox, "集計");
+				page.Contents += string.Format("\n合計がいしゅつ数：{0}", (int) nHitetic);
+				AddTab(page);
 
-				tbox = new System.Windows.Forms.RichTextBox();
-				tbox.Text = keystone.GetTitle() + "\n" + keystone.GetUrl();
-				AddTab(tbox, "前スレ");
+				page = new Diesis("前スレ", "", false);
+				page.Contents = keystone.GetTitle() + "\n" + keystone.GetUrl();
+				AddTab(page);
 			}
 		}
 
@@ -401,13 +394,13 @@ namespace K2S
 			strPopBody = name + "\n\n" + keystone.GetCurrentMasterBody();
 			Keystone.Kris type = keystone.CheckLatestPoster();
 			switch (type) {
-				case K2S.Keystone.Kris.PTYPE_MASTER:
+				case Keystone.Kris.PTYPE_MASTER:
 					strPopTitle += " [Master]";
 					// The master case sets the same body as above, so it overrides nothing. Only
 					// the title suffix differs.
 					strPopBody = name + "\n\n" + keystone.GetCurrentMasterBody();
 					break;
-				case K2S.Keystone.Kris.PTYPE_QUERIST:
+				case Keystone.Kris.PTYPE_QUERIST:
 					strPopTitle += " [Querist]";
 					strPopBody = MakeTextForPopup(keystone.GetCurrentQuerist());
 					break;
@@ -465,12 +458,10 @@ namespace K2S
 				return;
 			}
 			for (int i = 0; i < tabControl.Controls.Count; i++) {
-				TabPage page = (TabPage) tabControl.GetControl(i);
-				// The point (0,0) finds the text box because AddTab docks it to fill the page.
-				RichTextBox box = (RichTextBox) page.GetChildAtPoint(new System.Drawing.Point(0, 0));
+				Diesis page = (Diesis) tabControl.GetControl(i);
 				// Each file is named by tab index, zero-padded to two digits. For example, tab 3
 				// becomes 03.txt. Existing files with those names are overwritten.
-				box.SaveFile(string.Format("{0}\\{1:D2}.txt", path, i), RichTextBoxStreamType.PlainText);
+				page.SaveFile(string.Format("{0}\\{1:D2}.txt", path, i));
 			}
 			MessageBox.Show("テンプレートファイルを出力しました", "K2S.TenPoint", MessageBoxButtons.OK);
 		}
@@ -479,12 +470,18 @@ namespace K2S
 			// Goes in reverse with a 100 ms pause, so each tab is placed on the clipboard in turn.
 			// The first tab is the one left there at the end.
 			for (int i = tabControl.Controls.Count - 1; i >= 0; i--) {
-				TabPage page = (TabPage) tabControl.GetControl(i);
-				RichTextBox box = (RichTextBox) page.GetChildAtPoint(new System.Drawing.Point(0, 0));
-				Clipboard.SetText(page.Text + "\n\n" + box.Text, TextDataFormat.Text);
+				Diesis page = (Diesis) tabControl.GetControl(i);
+				page.CopyToClipboard();
 				Thread.Sleep(100);
 			}
 			MessageBox.Show("テンプレートテキストをクリップボードに出力しました", "K2S.TenPoint", MessageBoxButtons.OK);
+		}
+
+		private void tabControl_SelectedIndexChanged(object sender, EventArgs e) {
+			// The selected page's template goes to the browser's write bar; nothing is posted.
+			Diesis page = (Diesis) tabControl.SelectedTab;
+			page.SaveBody();
+			keystone.GetBrowser().SetResForDockBar(page.GetTemplateAsResSet(), false);
 		}
 
 		#region Dispose
@@ -504,71 +501,13 @@ namespace K2S
 
 		private void InitializeComponent() {
 			this.components = new System.ComponentModel.Container();
-			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(EyePopper));
-			this.notifyIcon = new System.Windows.Forms.NotifyIcon(this.components);
-			this.contextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
-			this.menuRestore = new System.Windows.Forms.ToolStripMenuItem();
-			this.menuTemplate = new System.Windows.Forms.ToolStripMenuItem();
-			this.menuUpdate = new System.Windows.Forms.ToolStripMenuItem();
-			this.menuClose = new System.Windows.Forms.ToolStripMenuItem();
+			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TenPoint));
 			this.tabControl = new System.Windows.Forms.TabControl();
 			this.statusStrip = new System.Windows.Forms.StatusStrip();
 			this.buttonSaveTemplateFiles = new System.Windows.Forms.ToolStripSplitButton();
 			this.buttonCopyToClipboard = new System.Windows.Forms.ToolStripSplitButton();
-			this.contextMenuStrip.SuspendLayout();
 			this.statusStrip.SuspendLayout();
 			this.SuspendLayout();
-			// 
-			// notifyIcon
-			// 
-			this.notifyIcon.BalloonTipText = "Not Checked";
-			this.notifyIcon.BalloonTipTitle = "K2S.EyePopper";
-			this.notifyIcon.ContextMenuStrip = this.contextMenuStrip;
-			this.notifyIcon.Icon = ((System.Drawing.Icon)(resources.GetObject("notifyIcon.Icon")));
-			this.notifyIcon.Text = "K2S.EyePopper";
-			this.notifyIcon.Visible = true;
-			this.notifyIcon.Click += new System.EventHandler(this.ClickNotifyIcon);
-			this.notifyIcon.DoubleClick += new System.EventHandler(this.DoubleClickNotifyIcon);
-			// 
-			// contextMenuStrip
-			// 
-			this.contextMenuStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.menuRestore,
-            this.menuTemplate,
-            this.menuUpdate,
-            this.menuClose});
-			this.contextMenuStrip.Name = "contextMenuStrip";
-			this.contextMenuStrip.ShowImageMargin = false;
-			this.contextMenuStrip.Size = new System.Drawing.Size(124, 92);
-			// 
-			// menuRestore
-			// 
-			this.menuRestore.Font = new System.Drawing.Font("MS UI Gothic", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(128)));
-			this.menuRestore.Name = "menuRestore";
-			this.menuRestore.Size = new System.Drawing.Size(123, 22);
-			this.menuRestore.Text = "TwinkleBride";
-			this.menuRestore.Click += new System.EventHandler(this.ClickRestore);
-			// 
-			// menuTemplate
-			// 
-			this.menuTemplate.Name = "menuTemplate";
-			this.menuTemplate.Size = new System.Drawing.Size(123, 22);
-			this.menuTemplate.Text = "Make Template";
-			this.menuTemplate.Click += new System.EventHandler(this.ClickMakeTemplate);
-			// 
-			// menuUpdate
-			// 
-			this.menuUpdate.Name = "menuUpdate";
-			this.menuUpdate.Size = new System.Drawing.Size(123, 22);
-			this.menuUpdate.Text = "Update";
-			this.menuUpdate.Click += new System.EventHandler(this.ClickUpdate);
-			// 
-			// menuClose
-			// 
-			this.menuClose.Name = "menuClose";
-			this.menuClose.Size = new System.Drawing.Size(123, 22);
-			this.menuClose.Text = "Close";
-			this.menuClose.Click += new System.EventHandler(this.ClickClose);
 			// 
 			// tabControl
 			// 
@@ -578,6 +517,7 @@ namespace K2S
 			this.tabControl.SelectedIndex = 0;
 			this.tabControl.Size = new System.Drawing.Size(592, 344);
 			this.tabControl.TabIndex = 2;
+			this.tabControl.SelectedIndexChanged += new System.EventHandler(this.tabControl_SelectedIndexChanged);
 			// 
 			// statusStrip
 			// 
@@ -610,7 +550,7 @@ namespace K2S
 			this.buttonCopyToClipboard.Text = "Copy To Clipboard";
 			this.buttonCopyToClipboard.ButtonClick += new System.EventHandler(this.buttonCopyToClipboard_ButtonClick);
 			// 
-			// EyePopper
+			// TenPoint
 			// 
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -618,10 +558,9 @@ namespace K2S
 			this.Controls.Add(this.tabControl);
 			this.Controls.Add(this.statusStrip);
 			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
-			this.Name = "EyePopper";
+			this.Name = "TenPoint";
 			this.RightToLeft = System.Windows.Forms.RightToLeft.No;
-			this.Text = "K2S.EyePopper";
-			this.contextMenuStrip.ResumeLayout(false);
+			this.Text = "K2S.TenPoint";
 			this.statusStrip.ResumeLayout(false);
 			this.statusStrip.PerformLayout();
 			this.ResumeLayout(false);
