@@ -101,7 +101,9 @@ namespace K2S.Controls
 
 		public void SaveFile( String strFilename )
 		{
-			this.textBox.SaveFile( strFilename, System.Windows.Forms.RichTextBoxStreamType.PlainText );
+			// Mono's RichTextBox saves plain text as ASCII, so the lines are written in the system's
+			// encoding here, as Windows saves plain text.
+			System.IO.File.WriteAllLines( strFilename, this.textBox.Lines, System.Text.Encoding.Default );
 		}
 
 		public void CopyToClipboard()

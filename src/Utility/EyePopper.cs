@@ -137,6 +137,11 @@ namespace K2S.Utility
 		private void ClickClose( Object sender, System.EventArgs e )
 		{
 			keystone.GetBrowser().Dispose();
+			// Mono lets a Closing handler cancel Application.Exit, and TenPoint's only hides the
+			// window, so TenPoint goes first.
+			if (tenpoint != null) {
+				tenpoint.Dispose();
+			}
 			Application.Exit();
 		}
 

@@ -95,7 +95,7 @@ namespace K2S.Utility
             resSetsAudience = new ResSetCollection();
 
             rexTagFilter = new Regex("<.*?>", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
-            rexTrailerFilter = new Regex("[<br>| ]*$", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
+            rexTrailerFilter = new Regex("(<br>| )*$", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
             rexTemplateTagFilter = new Regex(string.Format("^\\s*{0}(.*?){1}", solona.parenthesisLeft, solona.parenthesisRight), RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
 
             thread.bOpened = false;
@@ -194,8 +194,7 @@ namespace K2S.Utility
 
         public string CleanUpResBody(string strBody)
         {
-            // The trailer pattern is a character class, so it strips any run of the characters
-            // '<', 'b', 'r', '>', '|' and space at the end, not only the literal tag. Line breaks
+            // The trailer pattern strips any run of <br> tags and spaces at the end. Line breaks
             // become newlines before the remaining tags are removed.
             return rexTagFilter.Replace(rexTrailerFilter.Replace(strBody, "").Replace("<br> ", "\n").Replace("&gt;", ">"), "").Trim();
         }
