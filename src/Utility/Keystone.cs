@@ -177,8 +177,9 @@ namespace K2S.Utility
         public Kris CheckLatestPoster()
         {
             int nMaster = resCurrentMaster.Index;
-            int nQuerist = (resSetsQuerist.Count > 0) ? resSetsQuerist[resSetsQuerist.Count - 1].Index : 0;
-            int nAudience = (resSetsAudience.Count > 0) ? resSetsAudience[resSetsAudience.Count - 1].Index : 0;
+            // Both lists hold the newest post first.
+            int nQuerist = (resSetsQuerist.Count > 0) ? resSetsQuerist[0].Index : 0;
+            int nAudience = (resSetsAudience.Count > 0) ? resSetsAudience[0].Index : 0;
 
             // Ties go away from the host: the host counts as latest only when strictly newer than
             // both other lists. When nobody has posted, every index is 0 and the audience is
