@@ -245,16 +245,19 @@ namespace K2S.Utility
 
 			// The form rises one pixel per Thread.Sleep(1), waits 2000 ms, then sinks back. With a
 			// 260-pixel-high form, the calling thread is held for at least 260 + 2000 + 260 ms.
+			// Mono maps, moves and paints the form only while messages are processed, hence DoEvents.
 			for (int i = 0; i < form.Height; i++)
 			{
 				Thread.Sleep(1);
 				form.Location = new System.Drawing.Point(x,y-i);
+				Application.DoEvents();
 			}
 			Thread.Sleep(2000);
 			for (int i = form.Height-1; i >= 0; i--)
 			{
 				Thread.Sleep(1);
 				form.Location = new System.Drawing.Point(x,y-i);
+				Application.DoEvents();
 			}
 		}
 
