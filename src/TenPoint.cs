@@ -478,10 +478,13 @@ namespace K2S
 		}
 
 		private void tabControl_SelectedIndexChanged(object sender, EventArgs e) {
-			// The selected page's template goes to the browser's write bar; nothing is posted.
-			Diesis page = (Diesis) tabControl.SelectedTab;
-			page.SaveBody();
-			keystone.GetBrowser().SetResForDockBar(page.GetTemplateAsResSet(), false);
+			// The selected page's template goes to the browser's write bar; nothing is posted. While
+			// MakeTemplate clears the pages, none is selected.
+			Diesis page = tabControl.SelectedTab as Diesis;
+			if (page != null) {
+				page.SaveBody();
+				keystone.GetBrowser().SetResForDockBar(page.GetTemplateAsResSet(), false);
+			}
 		}
 
 		#region Dispose

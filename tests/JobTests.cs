@@ -79,6 +79,8 @@ namespace K2S.Tests
         {
             using (var s = new Session().Open()) {
                 s.Menu("TenPoint");
+                // A second click builds the pages anew.
+                s.Menu("TenPoint");
                 Assert.True(s.Ten.Visible);
                 Assert.Equal(new[] { "発走委員", "重大注意事項", "裁決委員", "【あ】", "【か】 *", "【さ】", "【た】", "【な】", "【は】", "【ま】", "【や】 *", "【わ】",
                     "その他馬", "騎手・調教師", "その他人物", "レース名", "組織・建造物", "出版物・作品名", "その他", "集計", "前スレ" }, s.Pages.Select(p => p.Text));
