@@ -92,7 +92,7 @@ namespace Twin.Forms
             Uri uri = new Uri(board.Url);
             ThreadListControl list = new ThreadListControl();
             BeginInvoke(new MethodInvoker(delegate {
-                list.Load(Path.Combine(root, uri.Host), uri.Host, uri.AbsolutePath.Trim('/'));
+                list.Load(root, uri.Host, uri.AbsolutePath.Trim('/'));
             }));
             return list;
         }
@@ -140,10 +140,10 @@ namespace Twin.Forms
         public List<ThreadHeader> Items { get; private set; }
         public OnLoadingCompleted DelegateLoadingCompleted { get; set; }
 
-        internal void Load(string folder, string host, string board)
+        internal void Load(string root, string host, string board)
         {
             Regex count = new Regex(@"\s*\(\d+\)$");
-            foreach (string line in File.ReadAllLines(Path.Combine(folder, board, "subject.txt"))) {
+            foreach (string line in File.ReadAllLines(Path.Combine(root, host, board, "subject.txt"))) {
                 string[] field = line.Split(new string[] { "<>" }, StringSplitOptions.None);
                 if (field.Length >= 2) {
                     string key = Path.GetFileNameWithoutExtension(field[0]);
