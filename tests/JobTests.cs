@@ -43,12 +43,17 @@ namespace K2S.Tests
         public void TrayIconClick_PopsUpTheNoticeOnceAThreadIsOpen()
         {
             using (var s = new Session()) {
+                // The icon's tray window hands each button release to the icon's own OnMouseUp.
+                var icon = Session.Get<NotifyIcon>(s.Tray, "icon");
                 var left = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
-                Assert.Null(Session.Notice(() => Session.Call(s.Tray, "ClickNotifyIcon", s, left), 0));
+                Assert.Null(Session.Notice(() => Session.Call(icon, "OnMouseUp", left), 0));
                 s.Open();
-                Assert.Contains("[Master]", Session.Notice(() => Session.Call(s.Tray, "ClickNotifyIcon", s, left)));
+                Assert.Contains("[Master]", Session.Notice(() => Session.Call(icon, "OnMouseUp", left)));
                 var right = new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0);
-                Assert.Null(Session.Notice(() => Session.Call(s.Tray, "ClickNotifyIcon", s, right), 0));
+                Assert.Null(Session.Notice(() => Session.Call(icon, "OnMouseUp", right), 0));
+                var menu = Session.Get<ContextMenuStrip>(s.Tray, "menu");
+                Assert.True(menu.Visible);
+                menu.Close();
                 Assert.Contains("[Master]", Session.Notice(() => Session.Call(s.Tray, "DoubleClickNotifyIcon", s, EventArgs.Empty)));
             }
         }
@@ -171,6 +176,7 @@ namespace K2S.Tests
                 s.Ten.MakeTemplate(true);
                 s.Menu("Close");
                 Assert.True(s.Browser.IsDisposed);
+                Assert.False(Session.Get<NotifyIcon>(s.Tray, "icon").Visible);
                 Assert.Empty(Application.OpenForms.Cast<Form>());
             }
         }

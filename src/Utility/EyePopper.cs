@@ -87,7 +87,7 @@ namespace K2S.Utility
 			icon.Text = nameEyePopper;
 			icon.Visible = true;
 
-			icon.Click += new EventHandler( ClickNotifyIcon );
+			icon.MouseClick += new MouseEventHandler( ClickNotifyIcon );
 			icon.DoubleClick += new EventHandler( DoubleClickNotifyIcon );
 
 			menu.ResumeLayout();
@@ -142,15 +142,15 @@ namespace K2S.Utility
 			if (tenpoint != null) {
 				tenpoint.Dispose();
 			}
+			// The icon leaves the tray before the exit, or Mono's finalizer looks for a tray that is gone.
+			icon.Visible = false;
 			Application.Exit();
 		}
 
-		private void ClickNotifyIcon( Object sender, System.EventArgs e )
+		private void ClickNotifyIcon( Object sender, MouseEventArgs ev )
 		{
 			// Only a left click pops up, so a right click opens the context menu without also
 			// showing the popup.
-			MouseEventArgs ev = (MouseEventArgs)e;
-
 			if (ev.Button == MouseButtons.Left) {
 				Popup();
 			}
