@@ -101,7 +101,7 @@ namespace K2S
 			resSetsAudience = new ResSetCollection();
 
 			rexTagFilter = new Regex("<.*?>", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
-			rexTrailerFilter = new Regex("[<br>| ]*$", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
+			rexTrailerFilter = new Regex("(<br>| )*$", RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);
 			// parenthesisLeft and parenthesisRight are placed into the pattern as they are, so any
 			// regex metacharacter in them keeps its regex meaning. Group 1 captures the tag text
 			// between them.
@@ -270,9 +270,10 @@ namespace K2S
 		{
 			int nMasterIndex = resCurrentMaster.Index;
 			// An empty list counts as index 0, so a master with a positive index beats empty
-			// lists. A tie between questioners and audience goes to audience.
-			int nQuerist = resSetsQuerist.Count == 0 ? 0 : resSetsQuerist[resSetsQuerist.Count - 1].Index;
-			int nAudience = resSetsAudience.Count == 0 ? 0 : resSetsAudience[resSetsAudience.Count - 1].Index;
+			// lists. A tie between questioners and audience goes to audience. Both lists hold the
+			// newest post first.
+			int nQuerist = resSetsQuerist.Count == 0 ? 0 : resSetsQuerist[0].Index;
+			int nAudience = resSetsAudience.Count == 0 ? 0 : resSetsAudience[0].Index;
 
 			if (nMasterIndex > nQuerist && nMasterIndex > nAudience)
 				return Kris.PTYPE_MASTER;
@@ -291,9 +292,8 @@ namespace K2S
 
 		public string FindTemplateFromTop(string name)
 		{
-			// This reads posts 0 to 9 without checking, so the thread must hold at least ten
-			// posts.
-			for (int nIndex = 0; nIndex < 10 ; nIndex++)
+			// This reads posts 0 to 9, or fewer in a shorter thread.
+			for (int nIndex = 0; nIndex < Math.Min(10, thread.ctrl.ResSets.Count) ; nIndex++)
 			{
 				ResSet resSet = thread.ctrl.ResSets[nIndex];
 
@@ -329,14 +329,13 @@ namespace K2S
 		{
 			ResSet resSetFinalist = ResSet.Empty;
 
-			// If no post name contains strEosName, the loop ends on post 0. That post is returned,
-			// and resCurrentFinalist keeps its earlier value.
+			// If no post name contains strEosName, the empty post is returned, and
+			// resCurrentFinalist keeps its earlier value.
 			for (int nIndex = thread.ctrl.ResSets.Count - 1; nIndex >= 0; nIndex--)
 			{
-				resSetFinalist = thread.ctrl.ResSets[nIndex];
-
-				if (resSetFinalist.Name.Contains(solona.strEosName))
+				if (thread.ctrl.ResSets[nIndex].Name.Contains(solona.strEosName))
 				{
+					resSetFinalist = thread.ctrl.ResSets[nIndex];
 					resCurrentFinalist = resSetFinalist;
 					break;
 				}
@@ -560,14 +559,22 @@ namespace K2S
 					if (strWord.Length > 0)
 					{
 						// A word that opens 「 without closing it is extended across further
-						// delimiters until a line holds the closing 」.
+						// delimiters until a line holds the closing 」. With no further delimiter,
+						// it runs to the end of the body, which ends the list.
 						while (strWord.Contains("「") && !strWord.Contains("」"))
 						{
 							// 連想する場合が出てくるので
 							nEOL = strBody.IndexOf(solona.strTemplateDelimiter, nEOL + 1);
+							if (nEOL == -1)
+							{
+								strWord = strBody.Trim();
+								break;
+							}
 							strWord = strBody.Substring(0, nEOL).Trim();
 						}
 						strList.Add(strWord);
+						if (nEOL == -1)
+							break;
 					}
 					else if (strBody.Length == 0)
 					{

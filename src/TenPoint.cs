@@ -46,7 +46,7 @@ namespace K2S
 			this.args = args;
 
             strTitleEyePopper = "K2S.EyePopper Ver. " + versionInfo.ProductVersion;
-            this.Closing += new System.ComponentModel.CancelEventHandler(this.EyePopperClosing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.EyePopperClosing);
             this.SizeChanged += new System.EventHandler(this.EyePopperSizeChanged);
 
 			param = new Keystone.Solonaway();
@@ -163,12 +163,15 @@ namespace K2S
         }
 
 		/// <summary>
-		/// Closing only hides this window. The process ends through the tray menu's Close.
+		/// The user's closing only hides this window. The process ends through the tray menu's Close,
+		/// whose Application.Exit closes it.
 		/// </summary>
-		private void EyePopperClosing(object sender, System.ComponentModel.CancelEventArgs e)
+		private void EyePopperClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
-			e.Cancel = true;
-			Visible = false;
+			if (e.CloseReason == System.Windows.Forms.CloseReason.UserClosing) {
+				e.Cancel = true;
+				Visible = false;
+			}
 		}
 
 		private void ClickRestore(object sender, System.EventArgs e)
@@ -430,16 +433,20 @@ namespace K2S
 			int x = Screen.PrimaryScreen.Bounds.Width - popup.Width;
 			int y = Screen.PrimaryScreen.Bounds.Height;
 			// Slides up one pixel per step with about 1 ms sleep per step. It holds for 2 s, then
-			// slides back down the same path.
+			// slides back down the same path and closes. This thread has no message loop, so each
+			// step processes the form's messages.
 			for (int i = 0; i < popup.Height; i++) {
 				Thread.Sleep(1);
 				popup.Location = new System.Drawing.Point(x, y - i);
+				Application.DoEvents();
 			}
 			Thread.Sleep(2000);
 			for (int i = popup.Height - 1; i >= 0; i--) {
 				Thread.Sleep(1);
 				popup.Location = new System.Drawing.Point(x, y - i);
+				Application.DoEvents();
 			}
+			popup.Close();
 		}
 
 		private void buttonSaveTemplateFiles_ButtonClick(object sender, EventArgs e) {

@@ -31,6 +31,8 @@ namespace K2S.Tests
                 s.Append("質問1|馬ですか？");
                 string querist = Session.Notice(() => s.Keystone.Update());
                 Assert.Equal(Header + "[33] 出題者◆B\n" + Session.Title + " [Querist]\n[34] 質問1 2010/11/18 20:34:00 ID:id34\n馬ですか？\n\n\n", querist);
+                // The notice closes once it has slid away.
+                Assert.Empty(Session.Popups());
                 s.Append("名無しさん|がんばれ <br> 出題者さん");
                 string audience = Session.Notice(() => s.Keystone.Update());
                 Assert.Equal(Header + "[33] 出題者◆B\n" + Session.Title + " [Audience]\n[35] 名無しさん 2010/11/18 20:35:00 ID:id35\nがんばれ \n出題者さん\n\n\n", audience);
@@ -49,6 +51,8 @@ namespace K2S.Tests
                 Assert.Null(Session.Notice(() => Session.Call(icon, "OnMouseUp", left), 0));
                 s.Open();
                 Assert.Contains("[Master]", Session.Notice(() => Session.Call(icon, "OnMouseUp", left)));
+                // The program answers while the notice shows.
+                Assert.True(Session.Stall < TimeSpan.FromSeconds(1), Session.Stall.ToString());
                 var right = new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0);
                 Assert.Null(Session.Notice(() => Session.Call(icon, "OnMouseUp", right), 0));
                 var menu = Session.Get<ContextMenuStrip>(s.Tray, "menu");
@@ -94,6 +98,14 @@ namespace K2S.Tests
                 Assert.Equal(Session.Title + "\n" + s.Keystone.GetUrl(), s.Pages[20].Contents);
                 var box = Session.Get<RichTextBox>(s.Pages[4], "textBox");
                 box.Select(box.Text.IndexOf("キタサンブラック"), 8);
+                Assert.Equal(Color.Red, box.SelectionColor);
+                // A new word at the start of a page, and a page shorter than ten characters.
+                s.Append("出題者◆B がいしゅつ|正解はハミ <br> 【その他】 ハミ");
+                Session.Notice(() => s.Keystone.Update());
+                s.Menu("TenPoint");
+                Assert.Equal("ハミ、蹄鉄", s.Pages[18].Contents);
+                box = Session.Get<RichTextBox>(s.Pages[18], "textBox");
+                box.Select(0, 2);
                 Assert.Equal(Color.Red, box.SelectionColor);
             }
         }
@@ -164,6 +176,11 @@ namespace K2S.Tests
                 s.Ten.WindowState = FormWindowState.Minimized;
                 Assert.True(Session.Pump(() => !s.Ten.Visible));
                 s.Menu("Twinkle");
+                // The user's closing of the browser hides it too, and the tray shows it again.
+                s.Browser.Close();
+                Assert.False(s.Browser.Visible);
+                s.Menu("Twinkle");
+                Assert.True(s.Browser.Visible);
                 s.Browser.WindowState = FormWindowState.Minimized;
                 Assert.True(Session.Pump(() => !s.Browser.Visible));
             }

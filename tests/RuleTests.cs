@@ -69,7 +69,7 @@ namespace K2S.Tests
                 Assert.Equal(new[] { "ロードカナロア" }, points[7].listNew);
                 Assert.Equal(3, points[8].listWords.Count);
                 Assert.Equal(new[] { 2, 1, 1 }, points[11].listWords.Select(l => l.Count));
-                Assert.Contains("「馬なり、1ハロン」", points[9].listWords[0]);
+                Assert.Equal(new[] { "「ゴール前、差し」", "「馬なり、1ハロン」" }, points[9].listWords[0].OrderBy(w => w, StringComparer.Ordinal));
                 // A blank line ends a list.
                 Assert.DoesNotContain("宝塚記念", points[12].listWords[0]);
                 Assert.Equal(2, points[12].listWords[0].Count);
@@ -86,11 +86,12 @@ namespace K2S.Tests
         }
 
         [Fact]
-        public void TemplateWords_FewerPostsThanTheDepthLoadNothing()
+        public void TemplateWords_FewerPostsThanTheDepthLoadNothing_AndFewerThanTenAreSearched()
         {
-            using (var s = new Session(Session.Templates.Take(12).ToList(), Session.Title).Open()) {
+            using (var s = new Session(Session.Templates.Take(9).ToList(), Session.Title).Open()) {
                 Session.Call(s.Keystone, "CheckAlreadyAnsweredWords", 30);
                 Assert.All(Session.Get<Keystone.Octagonal[]>(s.Keystone, "wordsAlreadyAnswered"), p => Assert.Null(p.listWords));
+                Assert.Equal("", s.Keystone.FindTemplateFromTop("その他"));
             }
         }
 

@@ -34,7 +34,7 @@ namespace K2S.Tests
             "実在馬|【ま】 <br> マルゼンスキー",
             "実在馬|【や】 <br> ヤエノムテキ <br> 【ら】 <br> ライスシャワー",
             "実在馬|【わ】 <br> ワークフォース <br> 【ABC】 <br> Cigar、Big Brown、Authentic、Arrogate、American Pharoah、Almond Eye <br> 【漢字】 <br> 神馬",
-            "その他馬|「馬なり、1ハロン」、ハルウララ",
+            "その他馬|「馬なり、1ハロン」、「ゴール前、差し」",
             "騎手・調教師|武豊",
             "その他人物|【実在人物】 <br> 寺山修司、志摩直人 <br> 【架空人物】 <br> みどりのマキバオー <br> 【…】 <br> 謎の予想屋",
             "レース名|有馬記念、日本ダービー、 <br> <br> 宝塚記念",
@@ -106,15 +106,35 @@ namespace K2S.Tests
             Get<ToolStripMenuItem>(Tray, "item" + name).PerformClick();
         }
 
-        /// <summary>The text of the notice that act pops up, pumping up to ms until it does, or null.</summary>
+        /// <summary>The longest time the message loop went unanswered during the last Notice.</summary>
+        public static TimeSpan Stall;
+
+        /// <summary>
+        /// The text of the notice that act pops up, or null, read by a timer while the notice shows;
+        /// pumps up to ms until the notice has gone.
+        /// </summary>
         public static string Notice(Action act, int ms = 10000)
         {
-            int count = Popups().Count;
-            act();
-            if (!Pump(() => Popups().Count > count, ms)) {
-                return null;
+            string text = null;
+            DateTime last = DateTime.Now;
+            Stall = TimeSpan.Zero;
+            var timer = new System.Windows.Forms.Timer { Interval = 20 };
+            timer.Tick += (sender, e) => {
+                Stall = (DateTime.Now - last > Stall) ? DateTime.Now - last : Stall;
+                last = DateTime.Now;
+                foreach (PopupForm popup in Popups()) {
+                    text = popup.Controls[0].Text;
+                }
+            };
+            timer.Start();
+            try {
+                act();
+                Pump(() => text != null && Popups().Count == 0, ms);
             }
-            return Popups().Last().Controls[0].Text;
+            finally {
+                timer.Dispose();
+            }
+            return text;
         }
 
         public static List<PopupForm> Popups()

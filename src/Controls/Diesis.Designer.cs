@@ -85,7 +85,7 @@ namespace K2S.Controls
 
 		public void ColoringWord( String word, Color color )
 		{
-			int index = textBox.Text.IndexOf(word,10);
+			int index = textBox.Text.IndexOf(word);
 			if (index != -1) {
 				this.textBox.SelectionStart = index;
 				this.textBox.SelectionLength = word.Length;

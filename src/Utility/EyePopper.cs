@@ -27,14 +27,14 @@ namespace K2S.Utility
 			// This must be assigned before InitializeComponent, because that method checks
 			// tenpoint to decide whether the TenPoint menu item is created and added.
 			this.tenpoint = tenpoint;
+			// The name too, as InitializeComponent gives it to the icon's tooltip and balloon.
+			var fileInfo =  FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
+			nameEyePopper = strModuleName + " Ver. " + fileInfo.ProductVersion;
 
 			InitializeComponent();
 
 			bBaroon = false;
 			bPreventAutoUpdate = false;
-
-			var fileInfo =  FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
-			nameEyePopper = strModuleName + " Ver. " + fileInfo.ProductVersion;
 
 			this.keystone = keystone;
 			this.keystone.DelegateThreadUpdated = Popup;
@@ -136,14 +136,11 @@ namespace K2S.Utility
 
 		private void ClickClose( Object sender, System.EventArgs e )
 		{
+			timerThreadUpdate.Dispose();
 			keystone.GetBrowser().Dispose();
-			// Mono lets a Closing handler cancel Application.Exit, and TenPoint's only hides the
-			// window, so TenPoint goes first.
-			if (tenpoint != null) {
-				tenpoint.Dispose();
-			}
 			// The icon leaves the tray before the exit, or Mono's finalizer looks for a tray that is gone.
 			icon.Visible = false;
+			icon.Dispose();
 			Application.Exit();
 		}
 
@@ -243,21 +240,33 @@ namespace K2S.Utility
 			int x = Screen.PrimaryScreen.Bounds.Width - form.Width;
 			int y = Screen.PrimaryScreen.Bounds.Height;
 
-			// The form rises one pixel per Thread.Sleep(1), waits 2000 ms, then sinks back. With a
-			// 260-pixel-high form, the calling thread is held for at least 260 + 2000 + 260 ms.
-			// Mono maps, moves and paints the form only while messages are processed, hence DoEvents.
+			// The form rises one pixel per Thread.Sleep(1), waits 2000 ms, then sinks back and closes.
+			// With a 260-pixel-high form, the calling thread is held for at least 260 + 2000 + 260 ms,
+			// all the while processing messages: Mono maps, moves and paints the form only then, and
+			// the program answers while the notice shows.
 			for (int i = 0; i < form.Height; i++)
 			{
 				Thread.Sleep(1);
 				form.Location = new System.Drawing.Point(x,y-i);
 				Application.DoEvents();
 			}
-			Thread.Sleep(2000);
+			for (DateTime hold = DateTime.Now.AddMilliseconds(2000); DateTime.Now < hold; )
+			{
+				Thread.Sleep(1);
+				Application.DoEvents();
+			}
 			for (int i = form.Height-1; i >= 0; i--)
 			{
 				Thread.Sleep(1);
 				form.Location = new System.Drawing.Point(x,y-i);
 				Application.DoEvents();
+			}
+			// The tray menu's Close, taken while the notice shows, closes it, and Mono's DoEvents then
+			// takes the quit message that Application.Exit posts, so the exit is asked for again.
+			if (form.IsDisposed) {
+				Application.Exit();
+			} else {
+				form.Close();
 			}
 		}
 

@@ -306,8 +306,8 @@ namespace K2S.Utility
 
         public string FindTemplateFromTop(string name)
         {
-            // Assumes the thread has at least ten posts; fewer throws an out-of-range exception.
-            for (int i = 0; i < 10; i++) {
+            // The first ten posts, or fewer in a shorter thread.
+            for (int i = 0; i < Math.Min(10, thread.ctrl.ResSets.Count); i++) {
                 ResSet res = thread.ctrl.ResSets[i];
                 if (res.Name.Equals("採血委員")) {
                     res.Name = "裁決委員";
@@ -338,11 +338,11 @@ namespace K2S.Utility
         private ResSet GetFinalist()
         {
             ResSet res = ResSet.Empty;
-            // When no post carries the end marker, the loop ends on post 0 and that post is
-            // returned, with resCurrentFinalist left unchanged.
+            // When no post carries the end marker, the empty post is returned, with
+            // resCurrentFinalist left unchanged.
             for (int i = thread.ctrl.ResSets.Count - 1; i >= 0; i--) {
-                res = thread.ctrl.ResSets[i];
-                if (res.Name.Contains(solona.strEosName)) {
+                if (thread.ctrl.ResSets[i].Name.Contains(solona.strEosName)) {
+                    res = thread.ctrl.ResSets[i];
                     resCurrentFinalist = res;
                     break;
                 }
@@ -417,7 +417,7 @@ namespace K2S.Utility
                 else {
                     strLeft = strBody;
                 }
-                strLeft.Trim();
+                strLeft = strLeft.Trim();
                 var words = splitter.Split(strLeft);
 
                 for (int i = 0; i < wordsAlreadyAnswered.Length; i++) {
@@ -529,12 +529,20 @@ namespace K2S.Utility
                 string word = strBody.Substring(0, pos).Trim();
                 if (word.Length > 0) {
                     // A word that opens 「 without closing it is widened to later delimiters until
-                    // 」 appears, so quoted titles holding the delimiter stay whole.
+                    // 」 appears, so quoted titles holding the delimiter stay whole. With no later
+                    // delimiter, it runs to the end of the body, which ends the list.
                     while (word.Contains("「") && !word.Contains("」")) {
                         pos = strBody.IndexOf(solona.strTemplateDelimiter, pos + 1);
+                        if (pos == -1) {
+                            word = strBody.Trim();
+                            break;
+                        }
                         word = strBody.Substring(0, pos).Trim();
                     }
                     words.Add(word);
+                    if (pos == -1) {
+                        break;
+                    }
                 }
                 else if (strBody.Length == 0) {
                     break;

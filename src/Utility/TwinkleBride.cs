@@ -36,6 +36,7 @@ namespace K2S.Utility
             this.browser.Text = strTitle + " based on " + this.browser.Text;
 
             this.browser.SizeChanged += new EventHandler(BrowserSizeChanged);
+            this.browser.FormClosing += new FormClosingEventHandler(BrowserClosing);
             this.browser.FormClosed += new FormClosedEventHandler(BrowserClosed);
         }
 
@@ -43,6 +44,16 @@ namespace K2S.Utility
         {
             // Minimising hides the window instead of leaving it on the taskbar.
             if (browser.WindowState == FormWindowState.Minimized) {
+                browser.Visible = false;
+            }
+        }
+
+        private void BrowserClosing(object sender, FormClosingEventArgs e)
+        {
+            // The user's closing hides the window too, so that Show brings it back; the program's
+            // end closes it.
+            if (e.CloseReason == CloseReason.UserClosing) {
+                e.Cancel = true;
                 browser.Visible = false;
             }
         }
@@ -78,9 +89,11 @@ namespace K2S.Utility
         {
             browser.OpenAddress(header.Url);
             // The control is looked up right after the address is opened, and the callback is
-            // attached to it.
+            // attached to it. While its load is pending, or when it failed, there is none yet.
             ThreadControl tc = browser.FindControl(header);
-            tc.DelegateLoadingCompleted = onCompleted;
+            if (tc != null) {
+                tc.DelegateLoadingCompleted = onCompleted;
+            }
             return tc;
         }
 
