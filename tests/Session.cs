@@ -120,8 +120,9 @@ namespace K2S.Tests
             Stall = TimeSpan.Zero;
             var timer = new System.Windows.Forms.Timer { Interval = 20 };
             timer.Tick += (sender, e) => {
-                Stall = (DateTime.Now - last > Stall) ? DateTime.Now - last : Stall;
-                last = DateTime.Now;
+                DateTime now = DateTime.Now;
+                Stall = (now - last > Stall) ? now - last : Stall;
+                last = now;
                 foreach (PopupForm popup in Popups()) {
                     text = popup.Controls[0].Text;
                 }
