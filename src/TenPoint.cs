@@ -46,8 +46,8 @@ namespace K2S
 			this.args = args;
 
             strTitleEyePopper = "K2S.EyePopper Ver. " + versionInfo.ProductVersion;
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.EyePopperClosing);
-            this.SizeChanged += new System.EventHandler(this.EyePopperSizeChanged);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.TenPointClosing);
+            this.SizeChanged += new System.EventHandler(this.TenPointSizeChanged);
 
 			param = new Keystone.Solonaway();
 			// Group 1 captures the digits after the board name in a thread title. Case-insensitive
@@ -154,7 +154,7 @@ namespace K2S
 			}
 		}
 
-        private void EyePopperSizeChanged(object sender, System.EventArgs e)
+        private void TenPointSizeChanged(object sender, System.EventArgs e)
         {
             if (WindowState == System.Windows.Forms.FormWindowState.Minimized)
             {
@@ -166,7 +166,7 @@ namespace K2S
 		/// The user's closing only hides this window. The process ends through the tray menu's Close,
 		/// whose Application.Exit closes it.
 		/// </summary>
-		private void EyePopperClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
+		private void TenPointClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
 			if (e.CloseReason == System.Windows.Forms.CloseReason.UserClosing) {
 				e.Cancel = true;
