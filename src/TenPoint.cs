@@ -240,12 +240,10 @@ namespace K2S
 								// appear.
 								if (! lastWordBreak && lastWord.Length > 0)
 								{
-									char[] lastWordChars = lastWord.ToCharArray();
-									char[] wordChars = word.ToCharArray();
 									// This compares UTF-16 code units of the first characters. For
 									// example, カ→ガ gives 1, so they stay on one line, but カ→キ
 									// gives 2, which breaks the line at the default limit of 1.
-									int lastWordDiff = (int)wordChars[0] - (int)lastWordChars[0];
+									int lastWordDiff = word[0] - lastWord[0];
 									Regex re = new Regex("^[ハ|ヒ|フ|ヘ|ホ]");
 									Match match = re.Match(lastWord);
 									int limit;
@@ -301,7 +299,7 @@ namespace K2S
 			{
 				// The total adds up every list counted in the summary. Entry 11's three lists are
 				// added together.
-				int nHitetic = 0;
+				int nHitTotal = 0;
 				foreach (Keystone.Octagonal point in allTenPoints)
 				{
 					page.Contents += point.strName;
@@ -310,26 +308,26 @@ namespace K2S
 						{
 							// The counts are padded with a full-width space so the tag counts stay
 							// on one line.
-							page.Contents = page.Contents + "【" + point.strTags[j] + "】：" + string.Format("{0}頭　", (int) point.listWords[j].Count);
-							nHitetic += point.listWords[j].Count;
+							page.Contents = page.Contents + "【" + point.strTags[j] + "】：" + string.Format("{0}頭　", point.listWords[j].Count);
+							nHitTotal += point.listWords[j].Count;
 						}
 					} else if (point.strName == "その他馬") {
-						page.Contents += string.Format("：{0}頭", (object) point.listWords[0].Count);
-						nHitetic += point.listWords[0].Count;
+						page.Contents += string.Format("：{0}頭", point.listWords[0].Count);
+						nHitTotal += point.listWords[0].Count;
 					} else if (point.strName == "騎手・調教師") {
-						page.Contents += string.Format("：{0}人", (object) point.listWords[0].Count);
-						nHitetic += point.listWords[0].Count;
+						page.Contents += string.Format("：{0}人", point.listWords[0].Count);
+						nHitTotal += point.listWords[0].Count;
 					} else if (point.strName == "その他人物") {
 						int nHitHito = point.listWords[0].Count + point.listWords[1].Count + point.listWords[2].Count;
-						page.Contents += string.Format("：{0}人", (int) nHitHito);
-						nHitetic += nHitHito;
+						page.Contents += string.Format("：{0}人", nHitHito);
+						nHitTotal += nHitHito;
 					} else {
-						page.Contents += string.Format("：{0}", (object) point.listWords[0].Count);
-						nHitetic += point.listWords[0].Count;
+						page.Contents += string.Format("：{0}", point.listWords[0].Count);
+						nHitTotal += point.listWords[0].Count;
 					}
 					page.Contents += "\n";
 				}
-				page.Contents += string.Format("\n合計がいしゅつ数：{0}", (int) nHitetic);
+				page.Contents += string.Format("\n合計がいしゅつ数：{0}", nHitTotal);
 				AddTab(page);
 
 				page = new Diesis("前スレ", "", false);
@@ -352,7 +350,7 @@ namespace K2S
 		private void UpdatePopupForm()
 		{
 			// Skips the popup once the form is disposed, for example after Application.Exit.
-			if (!IsDisposed == true) {
+			if (!IsDisposed) {
 				System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ThreadStart(this.PopupForm));
 				thread.Start();
 			}
@@ -395,8 +393,7 @@ namespace K2S
 			strPopHeader = strTitleEyePopper + " - " + name;
 			strPopTitle = keystone.GetTitle();
 			strPopBody = name + "\n\n" + keystone.GetCurrentMasterBody();
-			Keystone.Kris type = keystone.CheckLatestPoster();
-			switch (type) {
+			switch (keystone.CheckLatestPoster()) {
 				case Keystone.Kris.PTYPE_MASTER:
 					strPopTitle += " [Master]";
 					// The master case sets the same body as above, so it overrides nothing. Only
