@@ -63,7 +63,7 @@ namespace K2S
 			param.parenthesisRight = "】";
 			param.strTemplateDelimiter = "、";
 			param.strResDelimiter = "　";
-			// nMaxTemplateDepth is handed to Keystone unchanged; its meaning is defined there.
+			// The template posts are looked for among the first nMaxTemplateDepth posts, once there are that many.
 			param.nMaxTemplateDepth = 30;
 			param.args = args;
 			keystone = new Keystone(param);
@@ -409,7 +409,7 @@ namespace K2S
 					strPopBody = MakeTextForPopup(keystone.GetCurrentAudience());
 					break;
 			}
-			// bBaroon is set only to false in the code shown, so the sliding form is what appears.
+			// bBaroon is never set to true, so the sliding form is what appears.
 			if (bBaroon) {
 				notifyIcon.Text = strPopHeader;
 				notifyIcon.BalloonTipTitle = strPopTitle;
