@@ -96,7 +96,7 @@ namespace K2S
 			thread = new Kodama();
 			thread.list = Twinie.OpenBoard(solona.strBoardName, solona.strBoardDomainPath, OnBoardLoadingCompleted);
 			thread.candidate = new List<KeyValuePair<int, ThreadHeader>>();
-			resCurrentMaster = ResSet.Empty;;
+			resCurrentMaster = ResSet.Empty;
 			resSetsQuerist = new ResSetCollection();
 			resSetsAudience = new ResSetCollection();
 
@@ -153,7 +153,7 @@ namespace K2S
 
 		private void PickupThread()
 		{
-			while (thread.list.IsReading && thread.list.Items.Count == 0)
+			if (thread.list.IsReading && thread.list.Items.Count == 0)
 				return;
 
 			thread.candidate.Clear();
@@ -165,8 +165,7 @@ namespace K2S
 					{
 						// rexThread must capture the thread number as digits in group 1. int.Parse
 						// throws on anything else.
-						KeyValuePair<int, ThreadHeader> pair = new KeyValuePair<int, ThreadHeader>(int.Parse(m.Groups[1].Value), header);
-						thread.candidate.Add(pair);
+						thread.candidate.Add(new KeyValuePair<int, ThreadHeader>(int.Parse(m.Groups[1].Value), header));
 					}
 				}
 			}
@@ -505,10 +504,9 @@ namespace K2S
 
 				if (bPassed == false)
 				{
-					string strText = string.Format("現行スレに{0}のテンプレートが見つかりません", solona.tagAlreadyAnswered[nTagIndex].strName);
 					// Any tag without a matching template post aborts the whole build. No partial
 					// result is returned.
-					throw new ApplicationException(strText);
+					throw new ApplicationException(string.Format("現行スレに{0}のテンプレートが見つかりません", solona.tagAlreadyAnswered[nTagIndex].strName));
 				}
 			}
 		}

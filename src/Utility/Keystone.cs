@@ -244,8 +244,7 @@ namespace K2S.Utility
                 Match mat = solona.rexThread.Match(item.Subject);
                 if (mat.Success) {
                     // The thread pattern's first group must capture digits, or int.Parse throws.
-                    var candit = new KeyValuePair<int, ThreadHeader>(int.Parse(mat.Groups[1].Value), item);
-                    thread.candidate.Add(candit);
+                    thread.candidate.Add(new KeyValuePair<int, ThreadHeader>(int.Parse(mat.Groups[1].Value), item));
                 }
             }
             // The highest captured number wins, so a number of 0 or less is never picked and the
