@@ -7,7 +7,7 @@ using Xunit;
 
 namespace K2S.Tests
 {
-    /// <summary>The rules the jobs rest on: Keystone's picks, lists and template words, and TenPoint's pages.</summary>
+    /// <summary>The rules those features rest on: Keystone's picks, lists and template words, and TenPoint's pages.</summary>
     public class RuleTests
     {
         [Fact]

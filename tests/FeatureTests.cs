@@ -7,8 +7,8 @@ using Xunit;
 
 namespace K2S.Tests
 {
-    /// <summary>One test a job, as ../shared/SCOPE.md numbers them.</summary>
-    public class JobTests
+    /// <summary>One test for each thing that the README says the program does.</summary>
+    public class FeatureTests
     {
         private const string Header = "K2S.EyePopper Ver. 1.0.0.0 - ";
 
